@@ -35,7 +35,7 @@ namespace LicenseOnline_Lib
 
     {
 
-        private static string viilicenseFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"//JalnobexLicense//";
+        private static string licenseFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"//JalnobexLicense//";
 
         //公钥文件和授权文件分开保存
 
@@ -93,7 +93,7 @@ namespace LicenseOnline_Lib
 
             licFileDirectoryList.Clear();
 
-            GetDirectories(viilicenseFolder);
+            GetDirectories(licenseFolder);
 
 
 
@@ -1653,17 +1653,17 @@ namespace LicenseOnline_Lib
 
         private static string GenerateFolderByAC(string activeCode) {
 
-            if (!Directory.Exists(viilicenseFolder))
+            if (!Directory.Exists(licenseFolder))
 
             {
 
-                Directory.CreateDirectory(viilicenseFolder);
+                Directory.CreateDirectory(licenseFolder);
 
             }
 
 
 
-            string strPath = viilicenseFolder + @"\" + activeCode;
+            string strPath = licenseFolder + @"\" + activeCode;
 
             //判断是否存在
 
