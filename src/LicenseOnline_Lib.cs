@@ -1211,7 +1211,7 @@ namespace LicenseOnline_Lib
 
             string voucher = "";
 
-            var aesGetResult = NetHelper.HttpPost(NetHelper.GetAESFunURL, "{\"voucher\":\"" + voucher.ToString() + "\"}").Trim();
+            var aesGetResult = NetHelper.HttpPost(NetHelper.GetAESFunURL, "{\"voucher\":\"" + voucher + "\"}").Trim();
 
 
 
@@ -1291,7 +1291,7 @@ namespace LicenseOnline_Lib
 
             string voucher = "";
 
-            var rsaGetResult = NetHelper.HttpPost(NetHelper.GetRSAPKFunURL, "{\"voucher\":\"" + voucher.ToString() + "\"}").Trim();
+            var rsaGetResult = NetHelper.HttpPost(NetHelper.GetRSAPKFunURL, "{\"voucher\":\"" + voucher + "\"}").Trim();
 
 
 
