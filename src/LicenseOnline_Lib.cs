@@ -1095,7 +1095,11 @@ namespace LicenseOnline_Lib
 
                 else if (code.Trim().Equals("D5"))
 
-                    return ReturnInfo(12, "RSA加密失败"); if (code.Trim().Equals("D8")) return ReturnInfo(38, "当前设备未激活");
+                    return ReturnInfo(12, "RSA加密失败");
+
+                if (code.Trim().Equals("D8"))
+
+                    return ReturnInfo(38, "当前设备未激活");
 
 
 
